@@ -93,9 +93,7 @@ public class GameManager: MonoBehaviour{
 
     private void Start()
     {
-        // Bound is Count-1, so the last category is never sorted here even when it is not
-        // completed.
-        for (int x = 0; x < categoryManager.defaultCategories.Count-1; x++)
+        for (int x = 0; x < categoryManager.defaultCategories.Count; x++)
         {
             if (!categoryManager.categoriesPlayMode[x].categoryCompleted)
             {
