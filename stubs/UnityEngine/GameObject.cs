@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public class GameObject : Object
     {
-        public readonly List<Component> components = new List<Component>();
+        internal readonly List<Component> components = new List<Component>();
         public readonly Transform transform;
         public bool activeSelf { get; private set; } = true;
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
