@@ -382,8 +382,9 @@ public class GameManager: MonoBehaviour{
             for(int x = 0; x < letterAwnserGameObjects.Count; x++)
             {
                 letterAwnserGameObjects[x].transform.Find("Letter_Background").GetComponent<Image>().sprite = correctImage;
-                // Inside the loop, so Play restarts once per slot every frame until the delay
-                // ends.
+            }
+            if (elaspedTime == 0f) //plays the correct answer sound once, on the first frame the answer is right
+            {
                 FindObjectOfType<UIManager>().correctAnswerSound.Play();
             }
             elaspedTime += Time.deltaTime; //markes up elasped time

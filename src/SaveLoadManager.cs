@@ -63,9 +63,10 @@ public class SaveLoadManager : MonoBehaviour
             formatter.Serialize(file, saveData);
             file.Close();
         }
-        else
+        else //the file is gone, so an empty one is made and the current data is saved into it
         {
-            CreateSave();
+            File.Create(Application.persistentDataPath + "/save.dat").Close();
+            Save();
         }
     }
     public void Load() //Loads all the data and usually does if theres any extreme edge cases dont break the game lol
@@ -78,7 +79,7 @@ public class SaveLoadManager : MonoBehaviour
                 // Any other type throws during Deserialize, which the catch below handles by
                 // wiping the save.
                 formatter.Binder = new SaveDataBinder(); //only the save's own types may be read back
-                FileStream file = File.Open(Application.persistentDataPath + "/save.dat", FileMode.Open);
+                using FileStream file = File.Open(Application.persistentDataPath + "/save.dat", FileMode.Open); //closed before the catch below runs
                 
                 SaveData saveData = (SaveData)formatter.Deserialize(file); //sets all variables
                 StoreManager.gold = saveData.savedGold; 
@@ -92,10 +93,10 @@ public class SaveLoadManager : MonoBehaviour
                 {
                     categoryCount = categoryManager.defaultCategories.Count;
                     file.Close();
-                    DirectoryInfo info = new DirectoryInfo(Application.persistentDataPath); //removes all game files
-                    // Deletes the whole persistentDataPath folder, not only the save file, then
-                    // writes a fresh save.
-                    info.Delete(true);
+                    FileInfo info = new FileInfo(Application.persistentDataPath + "/save.dat"); //removes the save file
+                    // Deletes only the save file, not the rest of persistentDataPath, then writes a
+                    // fresh save.
+                    info.Delete();
                     CreateSave();
                 }
                 else
@@ -109,10 +110,10 @@ public class SaveLoadManager : MonoBehaviour
                 CreateSave();
             }
         }
-        catch //can never break lol
+        catch (Exception e) when (!(e is IOException)) //a damaged save is rebuilt; one that can't be read just now is kept
         {
-            DirectoryInfo info = new DirectoryInfo(Application.persistentDataPath); //deletes all game files
-            info.Delete(true);
+            FileInfo info = new FileInfo(Application.persistentDataPath + "/save.dat"); //deletes the save file
+            info.Delete();
             CreateSave();
         }
     }

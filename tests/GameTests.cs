@@ -74,6 +74,12 @@ public class GameTests : IDisposable
         return scene.uiManager.panels.Where(p => p.activeSelf).Select(p => p.name).ToArray();
     }
 
+    // The files in the save folder that this process holds open (Linux lists them in /proc).
+    private string[] OpenFiles()
+    {
+        return Directory.GetFileSystemEntries("/proc/self/fd").Select(fd => new FileInfo(fd).LinkTarget).Where(t => t != null && t.StartsWith(folder)).ToArray();
+    }
+
     [Fact]
     public void FirstStartWritesTheDefaultSaveAndALaterStartLoadsIt()
     {
@@ -154,6 +160,7 @@ public class GameTests : IDisposable
 
         scene.RunFrames(1);
         Assert.Equal(725, StoreManager.gold);
+        Assert.Equal(1, Engine.log.Count(e => e == "Correct Answer Sound"));
         Assert.Equal(1, scene.categoryManager.categoriesPlayMode[0].quesitonsCompleted);
         Assert.Equal(new[] { "Game", "Whirl" }, Panels(scene));
         Assert.Equal("cat", scene.gameManager.nextUIQuestionWord.text);
@@ -315,9 +322,23 @@ public class GameTests : IDisposable
     public void ASaveWithAnotherCategoryCountIsRebuilt()
     {
         Start(scene => scene.categoryManager.defaultCategories.Add(scene.categoryManager.defaultCategories[1])).storeManager.AddGold(50);
+        File.WriteAllText(Path.Combine(folder, "other.txt"), "");
         GameScene later = Start();
         Assert.Equal(700, StoreManager.gold);
         Assert.Equal(2, later.categoryManager.categoriesPlayMode.Count);
+        Assert.True(File.Exists(Path.Combine(folder, "other.txt")));
+    }
+
+    [Fact]
+    public void ASaveThatCannotBeReadJustNowIsKeptForTheNextStart()
+    {
+        Start().storeManager.AddGold(50);
+        using (File.Open(Path.Combine(folder, "save.dat"), FileMode.Open, FileAccess.Read, FileShare.None))
+        {
+            Assert.IsAssignableFrom<IOException>(Assert.ThrowsAny<Exception>(() => Start()).InnerException);
+        }
+        Start();
+        Assert.Equal(750, StoreManager.gold);
     }
 
     [Serializable]
@@ -351,7 +372,8 @@ public class GameTests : IDisposable
         }
         Start();
         Assert.Equal(700, StoreManager.gold);
-        Assert.False(File.Exists(Path.Combine(folder, "other.txt")));
+        Assert.True(File.Exists(Path.Combine(folder, "other.txt")));
+        Assert.Empty(OpenFiles());
         Assert.False(Intruder.deserialized);
     }
 }

@@ -75,7 +75,7 @@ namespace UnityEngine
     {
         private static string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "WordPicturePuzzle");
 
-        // The game's own folder, made whenever it is read, since the save code may delete it.
+        // The game's own folder, made when it is read, as the engine makes it before the game runs.
         public static string persistentDataPath
         {
             get
