@@ -347,7 +347,6 @@ public class GameManager: MonoBehaviour{
     {
         if (StoreManager.gold - goldToRemoveOnHintUse >= 0)
         {
-            List<int> freeSpaces = new List<int>();
             for (int x = 0; x < letterGameObjects.Count; x++)
             {
                 if (!correctAwnser.Contains(letterGameObjects[x].GetComponent<ThisLetter>().thisLetterChar) && letterGameObjects[x].GetComponent<ThisLetter>().canShowLetter) //remove wrong buttons but not correct ones or somehtings already been removed
